@@ -47,10 +47,13 @@ namespace HopIn
 		static bool isRestart;
 
 		void OnEnable() {
-
+			MovePlayer.OnScoreUp += ShowScore;
+			MovePlayer.OnGameOver += ShowGameOverMenu;
 		}
 
 		void OnDisable() {
+			MovePlayer.OnScoreUp -= ShowScore;
+			MovePlayer.OnGameOver -= ShowGameOverMenu;
 		}
 
 		void Awake() {

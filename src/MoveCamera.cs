@@ -13,6 +13,14 @@ namespace HopIn
 		public float shakeIntensityValue;
 		float lastX;
 
+		void OnEnable() {
+			MovePlayer.OnGameOver += ShakeCamera;
+		}
+
+		void OnDisable() {
+			MovePlayer.OnGameOver -= ShakeCamera;
+		}
+
 		// Use this for initialization
 		void Start ()
 		{

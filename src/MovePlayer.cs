@@ -49,6 +49,14 @@ namespace HopIn
 			gravityInit = rigidPlayer.gravityScale;
 		}
 
+		void OnEnable() {
+			MenuManager.OnRestart += SetUpInitProperties;
+		}
+
+		void OnDisable() {
+			MenuManager.OnRestart -= SetUpInitProperties;
+		}
+
 		void Start() {
 			gameManager = GameManager.instance;
 
