@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine, UnityEngine.UI, UnityEngine.SceneManagement): not the engine, only
 // the members that HopIn and its host call. It keeps the scene's objects, calls the scripts' messages by name,
-// runs frames (Update, coroutines, LateUpdate, Rigidbody2D under gravity), loads scenes and keeps PlayerPrefs in memory.
+// runs frames (Rigidbody2D under gravity, Start, Update, coroutines, LateUpdate), loads scenes and keeps PlayerPrefs in memory.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -178,6 +178,11 @@ namespace UnityEngine
 			List<MonoBehaviour> Running () {
 				return behaviours.Where (b => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy).ToList ();
 			}
+			foreach (var body in Object.FindObjectsOfType<Rigidbody2D> ().Where (b => !b.isKinematic)) {
+				body.velocity = new Vector2 (body.velocity.x, body.velocity.y - 9.81f * body.gravityScale * Time.deltaTime);
+				var position = body.transform.position;
+				body.transform.position = new Vector3 (position.x + body.velocity.x * Time.deltaTime, position.y + body.velocity.y * Time.deltaTime, position.z);
+			}
 			foreach (var behaviour in Running ().Where (b => !b.started)) {
 				behaviour.started = true;
 				Call (behaviour, "Start");
@@ -193,11 +198,6 @@ namespace UnityEngine
 			}
 			foreach (var behaviour in Running ()) {
 				Call (behaviour, "LateUpdate");
-			}
-			foreach (var body in Object.FindObjectsOfType<Rigidbody2D> ().Where (b => !b.isKinematic)) {
-				body.velocity = new Vector2 (body.velocity.x, body.velocity.y - 9.81f * body.gravityScale * Time.deltaTime);
-				var position = body.transform.position;
-				body.transform.position = new Vector3 (position.x + body.velocity.x * Time.deltaTime, position.y + body.velocity.y * Time.deltaTime, position.z);
 			}
 			Input.keys.Clear ();
 			Input.touchCount = 0;
