@@ -144,7 +144,7 @@ namespace HopIn
 		}
 
 		public void BtnPlay() {
-			SingletonMonoBehavior <AppicSDK.Ads.AdsManager>.Instance.HideBanner ();
+			SingletonMonoBehavior <AdsManager>.Instance.HideBanner ();
 			PanelsActivity (true, false, false);
 			tapToStart.SetActive (true);
 			gameManager.Score = 0;
@@ -167,7 +167,7 @@ namespace HopIn
 		}
 
 		public void BtnPlayStart() {
-			SingletonMonoBehavior <AppicSDK.Ads.AdsManager>.Instance.HideBanner ();
+			SingletonMonoBehavior <AdsManager>.Instance.HideBanner ();
 			PanelsActivity (true, false, false);
 			panelStart.SetActive (false);
 			tapToStart.SetActive (true);
@@ -399,7 +399,7 @@ namespace HopIn
 		}
 
 		public void RateBtn() {
-			SingletonMonoBehavior <AppicSDK.Rating.RatingManager>.Instance.ShowRatingPopup ();
+			SingletonMonoBehavior <RatingManager>.Instance.ShowRatingPopup ();
 		}
 
 		void textStart() {
