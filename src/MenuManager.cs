@@ -238,12 +238,10 @@ namespace HopIn
 
 			addedAcorns.SetActive (false);
 
-			var imgSprite = obj.GetComponent <Image> ().sprite;
+			string characterName = obj.GetComponent <Image> ().sprite.name;
 
-			string child = imgSprite.name;
-
-			if (!child.Contains ("button")) {
-				characterCtrl.SetCharacter (child);
+			if (!characterName.Contains ("button")) {
+				characterCtrl.SetCharacter (characterName);
 				PanelsActivity (false, false, false);
 				panelStart.SetActive (true);
 			}
@@ -352,13 +350,13 @@ namespace HopIn
 		void Check4NewCharacter() {
 			//Check for new characters
 
-			int random = 0;
+			int newCharacters = 0;
 			for (int i = 1; i < characterSprites.Count; i++) {
 
 				if (PlayerPrefs.GetInt (gameManager.strAcorn) >= priceForOneCharacter) {
 					if (!PlayerPrefsX.GetBool (gameManager.strIsEarned + characterSprites [i].name)) {
 						
-						random++;
+						newCharacters++;
 
 						PlayerPrefsX.SetBool (gameManager.strIsEarned + characterSprites [i].name, true);
 						btnNewCharacter.SetActive (true);
@@ -371,7 +369,7 @@ namespace HopIn
 				}
 					
 			}
-			if (random == 0) {
+			if (newCharacters == 0) {
 				btnNewCharacter.SetActive (false);
 			}
 		}
