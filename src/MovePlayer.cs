@@ -167,8 +167,7 @@ namespace HopIn
 			}
 			rigidPlayer.velocity = new Vector2 (velocityX, velocityY);
 
-			var tempRotation = transform.eulerAngles.z - 34;
-			targetRotation = Quaternion.Euler (0, 0, tempRotation);
+			targetRotation = Quaternion.Euler (0, 0, transform.eulerAngles.z - 34);
 
 			if (OnHop != null) {
 				OnHop ();
